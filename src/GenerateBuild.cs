@@ -1,0 +1,73 @@
+using UnityEngine;
+using UnityEngine.SceneManagement ;
+
+/// <summary>
+/// Sits on a trigger inside a level piece. When a "GeneratePath" collider reaches it, it stacks the
+/// next piece above and removes itself.
+/// </summary>
+public class GenerateBuild : MonoBehaviour
+{
+    public int randomNo ;
+    public float distance ;
+    public int LastNo  ;
+    public GameObject LevelParent ;
+    GameObject G ;
+
+    void Start()
+    {
+        RandomValue() ;
+        LevelParent = GameManager.Instance.LevelsParent ;
+    }
+    
+    public void OnTriggerEnter( Collider Path )
+    {
+        if( Path.gameObject.tag == "GeneratePath") 
+        {
+            // Difficulty bands by elapsed play time: up to 30 s is easy, 30 to 90 s is medium, and
+            // over 90 s is hard.
+            if( GameManager.Instance.Timer > 0 && GameManager.Instance.Timer <= 30  )
+            {
+                // randomNo is drawn from the easy array's length. The medium and hard arrays need
+                // at least that many entries.
+                G =  GameManager.Instance.LevelPrefabEasy[randomNo] ;               
+            }
+
+            else if( GameManager.Instance.Timer > 30 && GameManager.Instance.Timer <= 90 ) 
+            {
+                G = GameManager.Instance.LevelPrefabMedium[randomNo] ; 
+            }
+
+            else if( GameManager.Instance.Timer > 90)
+            {
+                G = GameManager.Instance.LevelPrefabHard[randomNo] ; 
+            }
+                
+            // The new piece is placed 43.88 units above this trigger's parent, with the same x, z
+            // and rotation.
+            GameObject LD =  Instantiate( G , new Vector3( this.gameObject.transform.parent.transform.position.x , this.gameObject.transform.parent.transform.position.y + 43.88f , this.gameObject.transform.transform.parent.transform.position.z) , this.gameObject.transform.transform.parent.transform.rotation) ;
+            // SetParent removes the child from LD, so the old child 1 becomes child 0. The second
+            // call therefore moves the next child, into LevelParent's child 1, which turns with
+            // the touch pad.
+            LD.transform.GetChild(0).SetParent( LevelParent.transform.GetChild(0 ) ) ;
+            LD.transform.GetChild(0).SetParent( LevelParent.transform.GetChild(1) ) ;
+            Destroy(this.gameObject) ;
+        }
+    }
+
+    /// <summary>
+    /// Draws again until the index differs from the previous one, so the same piece does not come
+    /// twice in a row.
+    /// </summary>
+    public void RandomValue()
+    {
+        randomNo = UnityEngine.Random.Range(0 , GameManager.Instance.LevelPrefabEasy.Length) ;
+        if( LastNo == randomNo)
+        {
+            RandomValue() ;
+        }
+        else
+        {
+            LastNo = randomNo ;
+        }
+    }
+}
