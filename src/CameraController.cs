@@ -9,7 +9,7 @@ public class CameraController : MonoBehaviour {
 
     private void Start() {
         initialPos = transform.position;
-        deltaY = _player.position.y + initialPos.y;
+        deltaY = initialPos.y - _player.position.y;
     }
 
     private void LateUpdate() {

@@ -9,7 +9,7 @@ public class GenerateBuild : MonoBehaviour
 {
     public int randomNo ;
     public float distance ;
-    public int LastNo  ;
+    public static int LastNo  ;
     public GameObject LevelParent ;
     GameObject G ;
 

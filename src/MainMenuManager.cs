@@ -138,8 +138,8 @@ public class MainMenuManager: MonoBehaviour
         SensitivityValue = Sensitivity.value;
         PlayerPrefs.SetFloat("Sensitivity" , SensitivityValue) ;
 
-        // The menu's number shows the stored high score, not a separate balance.
-        Money = PlayerPrefs.GetInt("HighScore") ;
+        // The menu's number shows the saved balance, which Claim adds to.
+        Money = PlayerPrefs.GetInt("Money") ;
         MoneyText.text = "" + Money ;
 
         if (PlayerPrefs.GetInt("music") == 0)
