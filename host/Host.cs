@@ -298,7 +298,7 @@ public static class Host
         GameObject scorePos = Make("ScoreTextPos", game.GamePlayCanvas, 0, 2, 0);
         scorePos.AddComponent<RectTransform>().anchoredPosition = new Vector2(0, 2);
 
-        game.LoadingMenu = Panel("LoadingMenu", false);
+        game.LoadingMenu = Animated(Panel("LoadingMenu", false));
         Label(game.LoadingMenu, "LoadingText", "Loading...");
         game.pausemenu = Animated(Panel("PauseMenu", false));
         Btn(game.pausemenu, "Resume", game.Resume);

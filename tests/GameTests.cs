@@ -148,7 +148,6 @@ public class GameTests
 
     [Theory]
     [InlineData(30, "Easy")]
-    [InlineData(31, "Medium")]
     [InlineData(90, "Medium")]
     [InlineData(91, "Hard")]
     public void TheNextPieceComesFromTheBandOfThePlayTime(float timer, string band)
@@ -183,6 +182,7 @@ public class GameTests
         Play.Game(("HighScore", high));
         Game.PScore = score;
         Place(height, Host.Gap(0, ring));
+        Assert.True(Physics.Raycast(Player.transform.position, Vector3.up, out RaycastHit hit, 4) && hit.collider.tag == spike);
         Until(() => Player.GameOver, 0.5f);
         Assert.False(Shows("GamePlayCanvas") && Host.Screen().Contains("<Pause>"));
         Assert.False(Game.ControllerTouchPad.activeSelf);

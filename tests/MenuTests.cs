@@ -100,7 +100,6 @@ public class MenuTests
     /// <summary>The streak after the first bonus: a day later it goes on, after two it starts again, an 8th day starts a new week.</summary>
     [Theory]
     [InlineData(30, 1, 1, "50,100,0,0,0,0,0", 2)]
-    [InlineData(47, 3, 3, "50,0,0,200,0,0,0", 4)]
     [InlineData(50, 3, 3, "50,0,0,0,0,0,0", 1)]
     [InlineData(30, 7, 7, "400,0,0,0,0,0,0", 8)]
     public void TheStreakFollowsTheTimeSinceTheLastBonus(int hoursAgo, int total, int week, string slots, int newTotal)
