@@ -303,25 +303,13 @@ namespace UnityEngine
     /// <summary>Records what it is told; each frame the engine calls OnAnimatorIK on its object.</summary>
     public class Animator : Behaviour
     {
-        public readonly Dictionary<string, bool> parameters = new Dictionary<string, bool>();
-        public string state = "";
         /// <summary>The last order given: a state played, or a "name=value" parameter.</summary>
         public string lastOrder = "";
         public bool applyRootMotion;
 
-        public void SetBool(string name, bool value)
-        {
-            parameters[name] = value;
-            lastOrder = name + "=" + value;
-        }
-
+        public void SetBool(string name, bool value) => lastOrder = name + "=" + value;
         public void SetTrigger(string name) => SetBool(name, true);
-
-        public void Play(string stateName)
-        {
-            state = stateName;
-            lastOrder = stateName;
-        }
+        public void Play(string stateName) => lastOrder = stateName;
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
         public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
