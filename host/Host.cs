@@ -67,10 +67,10 @@ public static class Host
             case "slide": if (!Slide(Arg(1), Number(2))) return "no slider " + Arg(1); break;
             case "swipe": Swipe(Number(1)); break;
             case "ad":
-                Advertisement.nextResult = Arg(1) == "skip" ? ShowResult.Skipped : Arg(1) == "fail" ? ShowResult.Failed : ShowResult.Finished;
+                Advertisement.nextResult = Arg(1) == "skip" ? ShowResult.Skipped : Arg(1) == "fail" ? ShowResult.Failed : Arg(1) == "none" ? null : ShowResult.Finished;
                 break;
             case "wait": Wait(Number(1)); return null;
-            default: return "commands: tap NAME, toggle NAME on|off, slide NAME VALUE, swipe DX, ad finish|skip|fail, wait SECONDS, quit";
+            default: return "commands: tap NAME, toggle NAME on|off, slide NAME VALUE, swipe DX, ad finish|skip|fail|none, wait SECONDS, quit";
         }
         Engine.Frame();
         return null;

@@ -79,6 +79,8 @@ public class DailyBonusScript : MonoBehaviour {
 			PlayerPrefs.SetString ("ClaimManage",Claimanage);
 			BonusValue = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
 			PlayerPrefs.SetString ("ClaimMoneyManage",BonusValue);
+			ClaimButton = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
+			PlayerPrefs.SetString ("DailyBonusClaim",ClaimButton);
 			
 			for(int i=0; i<Days.Length; i++){
 				DailyBonusMoneyText [i].text = "00";
@@ -86,6 +88,7 @@ public class DailyBonusScript : MonoBehaviour {
 				Days [i].GetComponent<Button> ().interactable = false;
 				DailyBonusManager[i] = "0";
 				DailyBonusMoneyValue [i] = "0";
+				DailyClaimB [i] = "0";
 				DailyBonusMoneyText[i].text = "00";
 				
 			}
@@ -148,9 +151,12 @@ public class DailyBonusScript : MonoBehaviour {
 				PlayerPrefs.SetString ("ClaimManage",Claimanage);
 				BonusValue = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
 				PlayerPrefs.SetString ("ClaimMoneyManage",BonusValue);
+				ClaimButton = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
+				PlayerPrefs.SetString ("DailyBonusClaim",ClaimButton);
 
 				for(int i=0; i<DailyBonusMoneyText.Length; i++){
 					DailyBonusMoneyText [i].text = "00";
+					DailyBonusMoneyValue [i] = "0";
 					Days [i].GetComponent<Image> ().color = W;
 					Days [i].GetComponent<Button> ().interactable = false;
 				}
@@ -183,8 +189,9 @@ public class DailyBonusScript : MonoBehaviour {
 
 
 			
-			// Counts the shown amount up by one every 0.01 s; AssignText stops this and pauses
-			// time when it reaches the bonus.
+			// Counts the shown amount up from zero by one every 0.01 s; AssignText stops this and
+			// pauses time when it reaches the bonus.
+			assignvalue = 0;
 			InvokeRepeating("AssignText",0,.01f);
 		}
 		else{

@@ -306,6 +306,8 @@ public class GameManager: MonoBehaviour
     
         if (Advertisement.IsReady(zone)) {
             Advertisement.Show(zone, options);
+        } else {
+            AdCallbackhandler(ShowResult.Failed);
         }
     }
  

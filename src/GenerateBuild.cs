@@ -56,12 +56,12 @@ public class GenerateBuild : MonoBehaviour
 
     /// <summary>
     /// Draws again until the index differs from the previous one, so the same piece does not come
-    /// twice in a row.
+    /// twice in a row while there is more than one to choose from.
     /// </summary>
     public void RandomValue()
     {
         randomNo = UnityEngine.Random.Range(0 , GameManager.Instance.LevelPrefabEasy.Length) ;
-        if( LastNo == randomNo)
+        if( LastNo == randomNo && GameManager.Instance.LevelPrefabEasy.Length > 1)
         {
             RandomValue() ;
         }

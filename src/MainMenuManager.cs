@@ -134,8 +134,8 @@ public class MainMenuManager: MonoBehaviour
                 MenuChar[i].SetActive(false) ;
             }
         }
-        SensitivityValue = PlayerPrefs.GetFloat("Sensitivity") ;
-        SensitivityValue = Sensitivity.value;
+        SensitivityValue = PlayerPrefs.GetFloat("Sensitivity" , Sensitivity.value) ;
+        Sensitivity.value = SensitivityValue;
         PlayerPrefs.SetFloat("Sensitivity" , SensitivityValue) ;
 
         // The menu's number shows the saved balance, which Claim adds to.

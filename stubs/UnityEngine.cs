@@ -276,8 +276,8 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key) => int.TryParse(GetString(key), out int v) ? v : 0;
-        public static float GetFloat(string key) =>
-            float.TryParse(GetString(key), NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : 0;
+        public static float GetFloat(string key, float defaultValue = 0) =>
+            float.TryParse(GetString(key), NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : defaultValue;
         public static string GetString(string key) => values.TryGetValue(key, out string v) ? v : "";
         public static void SetInt(string key, int value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
         public static void SetFloat(string key, float value) => Set(key, value.ToString(CultureInfo.InvariantCulture));

@@ -201,6 +201,7 @@ public class GameTests
     [InlineData("finish")]
     [InlineData("skip")]
     [InlineData("fail")]
+    [InlineData("none")]
     [InlineData("no")]
     public void TheHitThatMatchesTheCounterOffersAContinueThatOnlyAFinishedAdGives(string viewer)
     {
@@ -216,7 +217,7 @@ public class GameTests
         }
         else
         {
-            Advertisement.nextResult = viewer == "skip" ? ShowResult.Skipped : viewer == "fail" ? ShowResult.Failed : ShowResult.Finished;
+            Advertisement.nextResult = viewer == "skip" ? ShowResult.Skipped : viewer == "fail" ? ShowResult.Failed : viewer == "none" ? null : ShowResult.Finished;
             Tap("Yes");
         }
         if (viewer != "finish")

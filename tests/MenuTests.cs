@@ -60,6 +60,10 @@ public class MenuTests
         Assert.Equal(1, PlayerPrefs.GetInt("sfx"));
         Assert.Equal(2.5f, PlayerPrefs.GetFloat("Sensitivity"));
         Assert.True(Shows("MainMenu") && !Shows("SettingMenu"));
+        Engine.Load(0);
+        Engine.Frame();
+        Assert.Equal(2.5f, Menu.Sensitivity.value);
+        Assert.Equal(2.5f, PlayerPrefs.GetFloat("Sensitivity"));
     }
 
     [Fact]
@@ -97,7 +101,7 @@ public class MenuTests
         Assert.True(Shows("DailyBonusMenu"));
     }
 
-    /// <summary>The streak after the first bonus: a day later it goes on, after two it starts again, an 8th day starts a new week.</summary>
+    /// <summary>The streak after the first bonus is claimed: a day later it goes on, after two it starts again, an 8th day starts a new week; the new bonus stays claimable.</summary>
     [Theory]
     [InlineData(30, 1, 1, "50,100,0,0,0,0,0", 2)]
     [InlineData(50, 3, 3, "50,0,0,0,0,0,0", 1)]
@@ -106,6 +110,8 @@ public class MenuTests
     {
         Start(0);
         Tap("DailyBonus");
+        Host.Wait(1);
+        Tap("Day1", "Claim");
         PlayerPrefs.SetInt("TotalDayCounter", total);
         PlayerPrefs.SetInt("WeekDayCounter", week);
         PlayerPrefs.SetString("PlayDate", DateTime.Now.AddHours(-hoursAgo).ToString());
@@ -117,6 +123,7 @@ public class MenuTests
         Host.Wait(5);
         int slot = PlayerPrefs.GetInt("WeekDayCounter") - 1;
         Assert.Equal((newTotal * 50).ToString(), Bonus.DailyBonusMoneyText[slot].text);
+        Tap("DailyBonusClose", "DailyBonus");
         Assert.True(Bonus.Days[slot].GetComponent<UnityEngine.UI.Button>().interactable);
     }
 
