@@ -43,7 +43,7 @@ public class MainMenuManager: MonoBehaviour
         // Plain static assignment; the last menu to wake replaces any earlier one.
         MMInstance = this ;
         
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Time.timeScale = 1 ;
 
         StartUpSetting() ; 

@@ -329,7 +329,7 @@ namespace UnityEngine
         public static Color fogColor;
     }
 
-    public enum SleepTimeout { NeverSleep = -1 }
+    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public static class Screen
     {
