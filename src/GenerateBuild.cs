@@ -11,7 +11,7 @@ public class GenerateBuild : MonoBehaviour
     public float distance ;
     public static int LastNo  ;
     public GameObject LevelParent ;
-    GameObject G ;
+    GameObject NextPrefab ;
 
     void Start()
     {
@@ -29,27 +29,27 @@ public class GenerateBuild : MonoBehaviour
             {
                 // randomNo is drawn from the easy array's length. The medium and hard arrays need
                 // at least that many entries.
-                G =  GameManager.Instance.LevelPrefabEasy[randomNo] ;               
+                NextPrefab =  GameManager.Instance.LevelPrefabEasy[randomNo] ;               
             }
 
             else if( GameManager.Instance.Timer > 30 && GameManager.Instance.Timer <= 90 ) 
             {
-                G = GameManager.Instance.LevelPrefabMedium[randomNo] ; 
+                NextPrefab = GameManager.Instance.LevelPrefabMedium[randomNo] ; 
             }
 
             else if( GameManager.Instance.Timer > 90)
             {
-                G = GameManager.Instance.LevelPrefabHard[randomNo] ; 
+                NextPrefab = GameManager.Instance.LevelPrefabHard[randomNo] ; 
             }
                 
             // The new piece is placed 43.88 units above this trigger's parent, with the same x, z
             // and rotation.
-            GameObject LD =  Instantiate( G , new Vector3( this.gameObject.transform.parent.transform.position.x , this.gameObject.transform.parent.transform.position.y + 43.88f , this.gameObject.transform.transform.parent.transform.position.z) , this.gameObject.transform.transform.parent.transform.rotation) ;
-            // SetParent removes the child from LD, so the old child 1 becomes child 0. The second
-            // call therefore moves the next child, into LevelParent's child 1, which turns with
-            // the touch pad.
-            LD.transform.GetChild(0).SetParent( LevelParent.transform.GetChild(0 ) ) ;
-            LD.transform.GetChild(0).SetParent( LevelParent.transform.GetChild(1) ) ;
+            GameObject NextPiece =  Instantiate( NextPrefab , new Vector3( transform.parent.position.x , transform.parent.position.y + 43.88f , transform.parent.position.z) , transform.parent.rotation) ;
+            // SetParent removes the child from NextPiece, so the old child 1 becomes child 0. The
+            // second call therefore moves the next child, into LevelParent's child 1, which turns
+            // with the touch pad.
+            NextPiece.transform.GetChild(0).SetParent( LevelParent.transform.GetChild(0 ) ) ;
+            NextPiece.transform.GetChild(0).SetParent( LevelParent.transform.GetChild(1) ) ;
             Destroy(this.gameObject) ;
         }
     }
