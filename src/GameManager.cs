@@ -60,8 +60,8 @@ public class GameManager: MonoBehaviour
             // getter returns.
             if( _instance == null )
             {
-                GameObject GameManager = new GameObject("GameManager") ;
-                GameManager.AddComponent<global::GameManager>();
+                GameObject managerObject = new GameObject("GameManager") ;
+                managerObject.AddComponent<GameManager>();
             }
             return _instance ; 
         } 
@@ -102,11 +102,11 @@ public class GameManager: MonoBehaviour
     }
     void Start()
     {
-        StartupSettiong();
+        StartupSetting();
         // Starts at once, then picks a new random sky and fog colour every 20 seconds.
         InvokeRepeating("ChangeSkyColor" , 0 , 20) ;
     }
-    public void StartupSettiong()
+    public void StartupSetting()
     {
         // This index must be below both the child count of Character and the length of Cameras.
         CharacterNo = PlayerPrefs.GetInt("Character") ;
@@ -217,9 +217,9 @@ public class GameManager: MonoBehaviour
         SceneManager.LoadScene(SceneManager.GetActiveScene().name) ;
         TimeSpeed(1) ;
     }
-    public void TimeSpeed(float T)
+    public void TimeSpeed(float scale)
     {
-        Time.timeScale = T ;
+        Time.timeScale = scale ;
     }
     public void Yes()
     {
@@ -282,10 +282,10 @@ public class GameManager: MonoBehaviour
         SelectChar.transform.GetChild(0).gameObject.SetActive(true) ;
         // The collider is off for one second after resuming, so the character cannot collide the
         // moment play restarts.
-        SelectChar.transform.GetComponent<CapsuleCollider>().enabled = false ;
+        SelectChar.GetComponent<CapsuleCollider>().enabled = false ;
         TimeSpeed(1) ;
         yield return new WaitForSecondsRealtime(1f) ;
-        SelectChar.transform.GetComponent<CapsuleCollider>().enabled = true ;
+        SelectChar.GetComponent<CapsuleCollider>().enabled = true ;
     }
 
     public void ChangeSkyColor()
@@ -302,16 +302,16 @@ public class GameManager: MonoBehaviour
         }
     
         ShowOptions options = new ShowOptions();
-        options.resultCallback = AdCallbackhandler;
+        options.resultCallback = AdCallbackHandler;
     
         if (Advertisement.IsReady(zone)) {
             Advertisement.Show(zone, options);
         } else {
-            AdCallbackhandler(ShowResult.Failed);
+            AdCallbackHandler(ShowResult.Failed);
         }
     }
  
-    private void AdCallbackhandler(ShowResult result)
+    private void AdCallbackHandler(ShowResult result)
     {
         switch (result) {
                 // Only a finished ad continues the run. A skipped or failed ad ends it the same
