@@ -91,13 +91,13 @@ public class PlayerController : MonoBehaviour
                                     // one piece breaks. This needs hit.transform to have a parent.
                                     for (int i = 0; i < hit.transform.parent.childCount; i++)
                                     {
-                                        hit.transform.parent.transform.GetChild(i).gameObject.layer = 8;
+                                        hit.transform.parent.GetChild(i).gameObject.layer = 8;
                                     }
                                     Destroy(hit.collider.gameObject);
                                     // Destroy only takes effect at the end of the frame, so the
                                     // destroyed object's transform can still be read here to place
                                     // the fracture prefab.
-                                    Instantiate(FracturePref, hit.collider.gameObject.transform.position, hit.collider.gameObject.transform.rotation);
+                                    Instantiate(FracturePref, hit.collider.transform.position, hit.collider.transform.rotation);
                                     Instantiate(DustEffect, hit.point, Quaternion.identity);
                                     StartCoroutine(PowerOff());
                                     GameManager.Instance.Counter = 0;
@@ -135,10 +135,10 @@ public class PlayerController : MonoBehaviour
 
                                     for (int i = 0; i < Left.transform.parent.childCount; i++)
                                     {
-                                        Left.transform.parent.transform.GetChild(i).gameObject.layer = 8;
+                                        Left.transform.parent.GetChild(i).gameObject.layer = 8;
                                     }
                                     Destroy(Left.collider.gameObject);
-                                    Instantiate(FracturePref, Left.collider.gameObject.transform.position, Left.collider.gameObject.transform.rotation);
+                                    Instantiate(FracturePref, Left.collider.transform.position, Left.collider.transform.rotation);
                                     Instantiate(DustEffect, Left.point, Quaternion.identity);
                                     StartCoroutine(PowerOff());
                                     GameManager.Instance.Counter = 0;
@@ -174,10 +174,10 @@ public class PlayerController : MonoBehaviour
 
                                     for (int i = 0; i < Right.transform.parent.childCount; i++)
                                     {
-                                        Right.transform.parent.transform.GetChild(i).gameObject.layer = 8;
+                                        Right.transform.parent.GetChild(i).gameObject.layer = 8;
                                     }
                                     Destroy(Right.collider.gameObject);
-                                    Instantiate(FracturePref, Right.collider.gameObject.transform.position, Right.collider.gameObject.transform.rotation);
+                                    Instantiate(FracturePref, Right.collider.transform.position, Right.collider.transform.rotation);
                                     Instantiate(DustEffect, Right.point, Quaternion.identity);
                                     StartCoroutine(PowerOff());
                                     GameManager.Instance.Counter = 0;
@@ -227,11 +227,11 @@ public class PlayerController : MonoBehaviour
     }
     
 
-    public void OnCollisionEnter(Collision R)
+    public void OnCollisionEnter(Collision collision)
     {
         if(!GameOver)
         {
-            if (R.gameObject.tag == "Ring")
+            if (collision.gameObject.tag == "Ring")
             {
 
                 // A ring stops the player only when it is not powered. The player then clings for
@@ -250,13 +250,13 @@ public class PlayerController : MonoBehaviour
                         RingCollide.Play();
                         PowerEffect.SetActive(false);
                         Hit = true;
-                        Instantiate(DustEffect, R.contacts[0].point, Quaternion.identity);
+                        Instantiate(DustEffect, collision.contacts[0].point, Quaternion.identity);
                         Invoke("IkOff", 0.1f);
                         Invoke("GravityOff", 0.7f);
 
                 }
             }
-            if (R.gameObject.tag == "Spike")
+            if (collision.gameObject.tag == "Spike")
             {
                 if (!Power)
                 {
@@ -296,9 +296,9 @@ public class PlayerController : MonoBehaviour
 
                         GameManager.Instance.ControllerTouchPad.SetActive(false);
                         GameManager.Instance.pausebtn.SetActive(false);
-                        Instantiate(GameoverEffect, new Vector3(R.transform.position.x, R.transform.position.y, R.transform.position.z - 4), Quaternion.identity);
+                        Instantiate(GameoverEffect, new Vector3(collision.transform.position.x, collision.transform.position.y, collision.transform.position.z - 4), Quaternion.identity);
                         // The spike that was hit is lowered by 0.35 units in its local space.
-                        R.gameObject.transform.localPosition = new Vector3(R.gameObject.transform.localPosition.x, R.gameObject.transform.localPosition.y - 0.35f, R.gameObject.transform.localPosition.z);
+                        collision.transform.localPosition = new Vector3(collision.transform.localPosition.x, collision.transform.localPosition.y - 0.35f, collision.transform.localPosition.z);
                         Anim.SetTrigger("Fall");
                         GameManager.Instance.Cam.transform.GetChild(0).gameObject.SetActive(true);
                         // This clears every coroutine, including the PowerOff started just above,
@@ -310,7 +310,7 @@ public class PlayerController : MonoBehaviour
                     }
                 }
             }
-            else if (R.gameObject.tag == "SideSpike")
+            else if (collision.gameObject.tag == "SideSpike")
             {
                 if (!Power)
                 {
@@ -342,7 +342,7 @@ public class PlayerController : MonoBehaviour
 
                         GameManager.Instance.ControllerTouchPad.SetActive(false);
                         GameManager.Instance.pausebtn.SetActive(false);
-                        Instantiate(GameoverEffect, new Vector3(R.transform.position.x, R.transform.position.y, R.transform.position.z - 4), Quaternion.identity);
+                        Instantiate(GameoverEffect, new Vector3(collision.transform.position.x, collision.transform.position.y, collision.transform.position.z - 4), Quaternion.identity);
                         Anim.SetTrigger("Fall");
                         StartCoroutine(Die());
                     }
@@ -353,9 +353,9 @@ public class PlayerController : MonoBehaviour
        
     }
 
-    public void OnCollisionStay(Collision R)
+    public void OnCollisionStay(Collision collision)
     {
-        if (R.gameObject.tag == "Ring")
+        if (collision.gameObject.tag == "Ring")
         {
             // Constraints are first cleared and then set to rotation-only locks, so the body can
             // move in x and z while it touches a ring.
@@ -364,9 +364,9 @@ public class PlayerController : MonoBehaviour
         }
     }
     
-    public void OnCollisionExit(Collision R)
+    public void OnCollisionExit(Collision collision)
     {
-        if (R.gameObject.tag == "Ring")
+        if (collision.gameObject.tag == "Ring")
         {
             // After leaving the ring, x and z are locked again. Reset then re-centres the player
             // on the column and puts the model child back to its rest pose.
@@ -377,7 +377,7 @@ public class PlayerController : MonoBehaviour
         }
 
     }
-    public void OnTriggerEnter(Collider C)
+    public void OnTriggerEnter(Collider other)
     {
         if(!GameOver )
         {
@@ -385,18 +385,18 @@ public class PlayerController : MonoBehaviour
             {
                 // Entering a PlayerTrigger puts every sibling on layer 8 except the Power-tagged
                 // ones, which go to layer 0 and can still be collected.
-                if (C.gameObject.tag == "PlayerTrigger")
+                if (other.gameObject.tag == "PlayerTrigger")
                 {
-                    for (int i = 0; i < C.transform.parent.childCount; i++)
+                    for (int i = 0; i < other.transform.parent.childCount; i++)
                     {
-                        if (C.transform.parent.transform.GetChild(i).gameObject.tag == "Power")
+                        if (other.transform.parent.GetChild(i).gameObject.tag == "Power")
                         {
-                            C.transform.parent.transform.GetChild(i).gameObject.layer = 0;
+                            other.transform.parent.GetChild(i).gameObject.layer = 0;
 
                         }
                         else
                         {
-                            C.transform.parent.transform.GetChild(i).gameObject.layer = 8;
+                            other.transform.parent.GetChild(i).gameObject.layer = 8;
 
 
                         }
@@ -409,16 +409,16 @@ public class PlayerController : MonoBehaviour
         }
         
     }
-    public void OnTriggerExit(Collider C)
+    public void OnTriggerExit(Collider other)
     {
-        if(C.gameObject.tag == "Power" )
+        if(other.gameObject.tag == "Power" )
         {
             if (!GameOver)
             {
                 // Power turns on after two orbs are collected. Counter is reset to 0 by every
                 // break, cling and death.
                 GameManager.Instance.Counter++;
-                Destroy(C.gameObject);
+                Destroy(other.gameObject);
 
                 // Counter keeps rising past 2 while already powered, so each further orb starts
                 // another PowerOn coroutine.
@@ -430,7 +430,7 @@ public class PlayerController : MonoBehaviour
             }
             else
             {
-                Destroy(C.gameObject);
+                Destroy(other.gameObject);
                 Power = false;
                 Anim.SetBool("Power", false);
                 GameManager.Instance.Counter = 0;
@@ -439,18 +439,18 @@ public class PlayerController : MonoBehaviour
             // Every orb scores 1 point, even after game over. Text holds the newest popup, which
             // the spike continue path destroys.
             PlayerScore = 1;
-            Text = Instantiate(ScoreText, ScoreTextPos.transform.GetComponent<RectTransform>().anchoredPosition, Quaternion.identity);
+            Text = Instantiate(ScoreText, ScoreTextPos.GetComponent<RectTransform>().anchoredPosition, Quaternion.identity);
             Text.transform.SetParent(GameManager.Instance.GamePlayCanvas.transform);
             Text.GetComponent<Text>().text = "+" + PlayerScore.ToString();
             GameManager.Instance.PScore += PlayerScore;
             GameManager.Instance.UpdateScore();
 
         }
-        else if (C.gameObject.tag == "Destroy")
+        else if (other.gameObject.tag == "Destroy")
         {
             // Leaving a Destroy trigger removes that trigger's whole parent object, which needs a
             // parent to exist.
-            Destroy(C.gameObject.transform.parent.gameObject);
+            Destroy(other.transform.parent.gameObject);
         }
        
     }
@@ -506,7 +506,7 @@ public class PlayerController : MonoBehaviour
         PowerEffect.SetActive(false);
 
         Anim.SetBool("Power", false);
-        transform.GetChild(0).localRotation = Quaternion.Euler(0, 0, 0);
+        transform.GetChild(0).localRotation = Quaternion.identity;
         transform.GetChild(0).localPosition = Vector3.zero;
         Power = false;
         Break = false;
