@@ -8,8 +8,8 @@ public class PlayerControllerScript : MonoBehaviour
     public Transform RightHandPos;
     public Transform LeftLegLbow;
     public Transform RightLegLbow;
-    float hi = 1f;
-    float ri = 1f;
+    float leftHoldTime = 1f;
+    float rightHoldTime = 1f;
      void Start()
     {
        anim= GetComponent<Animator>();
@@ -30,9 +30,9 @@ public class PlayerControllerScript : MonoBehaviour
     }
     public void LeftHandHold()
     {
-        // The values hi and ri are incremented here but never read in this file, so the IK weights
-        // stay fixed at 1.
-        hi += Time.deltaTime;
+        // The hold times are incremented here but never read in this file, so the IK weights stay
+        // fixed at 1.
+        leftHoldTime += Time.deltaTime;
         anim.SetIKPosition(AvatarIKGoal.LeftHand, LeftHandPos.position);
         anim.SetIKPositionWeight(AvatarIKGoal.LeftHand, 1f);
         anim.SetIKRotation(AvatarIKGoal.LeftHand, LeftHandPos.rotation);
@@ -42,7 +42,7 @@ public class PlayerControllerScript : MonoBehaviour
     }
     public void RightHandHold()
     {
-        ri += Time.deltaTime;
+        rightHoldTime += Time.deltaTime;
         anim.SetIKPosition(AvatarIKGoal.RightHand, RightHandPos.position);
         anim.SetIKPositionWeight(AvatarIKGoal.RightHand, 1f);
         anim.SetIKRotation(AvatarIKGoal.RightHand, RightHandPos.rotation);
@@ -50,7 +50,7 @@ public class PlayerControllerScript : MonoBehaviour
     }
     public void LeftLegHold()
     {
-        hi += Time.deltaTime;
+        leftHoldTime += Time.deltaTime;
         anim.SetIKPosition(AvatarIKGoal.LeftFoot, LeftLegLbow.position);
         anim.SetIKPositionWeight(AvatarIKGoal.LeftFoot, 1f);
         anim.SetIKRotation(AvatarIKGoal.LeftFoot, LeftLegLbow.rotation);
@@ -60,7 +60,7 @@ public class PlayerControllerScript : MonoBehaviour
     }
     public void RightLegHold()
     {
-        ri += Time.deltaTime;
+        rightHoldTime += Time.deltaTime;
         anim.SetIKPosition(AvatarIKGoal.RightFoot, RightLegLbow.position);
         anim.SetIKPositionWeight(AvatarIKGoal.RightFoot, 1f);
         anim.SetIKRotation(AvatarIKGoal.RightFoot, RightLegLbow.rotation);
