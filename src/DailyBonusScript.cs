@@ -23,7 +23,7 @@ public class DailyBonusScript : MonoBehaviour {
 	public int Id;
 	public Color G;
 	public Color W;
-	public string Claimanage;
+	public string ClaimManage;
 	public string BonusValue;
 	public string ClaimButton;
 	public string[] DailyBonusManager;
@@ -34,11 +34,11 @@ public class DailyBonusScript : MonoBehaviour {
 	void Start(){
 		WeekDayCounter = PlayerPrefs.GetInt ("WeekDayCounter");
 		TotalDayCounter = PlayerPrefs.GetInt ("TotalDayCounter");
-		Claimanage = PlayerPrefs.GetString ("ClaimManage");
+		ClaimManage = PlayerPrefs.GetString ("ClaimManage");
 		BonusValue = PlayerPrefs.GetString ("ClaimMoneyManage");
 		ClaimButton = PlayerPrefs.GetString ("DailyBonusClaim");
 		FirstBonus = PlayerPrefs.GetInt ("FirstBonus");
-		DailyBonusManager = Claimanage.Split(new char[] {','});
+		DailyBonusManager = ClaimManage.Split(new char[] {','});
 		DailyBonusMoneyValue = BonusValue.Split(new char[] {','});
 		DailyClaimB = ClaimButton.Split(new char[]{','});
 	}
@@ -53,10 +53,10 @@ public class DailyBonusScript : MonoBehaviour {
 		DateTime NewDateVal = DateTime.Now;
 		TimeSpan ts = NewDateVal.Subtract(OldDateVal);
 
-		Claimanage = PlayerPrefs.GetString ("ClaimManage");
+		ClaimManage = PlayerPrefs.GetString ("ClaimManage");
 		BonusValue = PlayerPrefs.GetString ("ClaimMoneyManage");
 		ClaimButton = PlayerPrefs.GetString ("DailyBonusClaim");
-		DailyBonusManager = Claimanage.Split(new char[] {','});
+		DailyBonusManager = ClaimManage.Split(new char[] {','});
 		DailyBonusMoneyValue = BonusValue.Split(new char[] {','});
 		DailyClaimB = ClaimButton.Split(new char[]{','});
 
@@ -75,8 +75,8 @@ public class DailyBonusScript : MonoBehaviour {
 			PlayerPrefs.SetInt ("TotalDayCounter" , TotalDayCounter);
 			PlayerPrefs.SetInt ("WeekDayCounter" , WeekDayCounter);
 
-			Claimanage = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
-			PlayerPrefs.SetString ("ClaimManage",Claimanage);
+			ClaimManage = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
+			PlayerPrefs.SetString ("ClaimManage",ClaimManage);
 			BonusValue = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
 			PlayerPrefs.SetString ("ClaimMoneyManage",BonusValue);
 			ClaimButton = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
@@ -147,8 +147,8 @@ public class DailyBonusScript : MonoBehaviour {
 				WeekDayCounter = 1;
 				PlayerPrefs.SetInt ("WeekDayCounter" , WeekDayCounter);
 
-				Claimanage = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
-				PlayerPrefs.SetString ("ClaimManage",Claimanage);
+				ClaimManage = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
+				PlayerPrefs.SetString ("ClaimManage",ClaimManage);
 				BonusValue = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
 				PlayerPrefs.SetString ("ClaimMoneyManage",BonusValue);
 				ClaimButton = 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
@@ -168,7 +168,7 @@ public class DailyBonusScript : MonoBehaviour {
 
 				WeekDayCounter = WeekDayCounter%8;
 				PlayerPrefs.SetInt ("WeekDayCounter" , WeekDayCounter);
-				string[] newValue = Claimanage.Split(new char[] {','});
+				string[] newValue = ClaimManage.Split(new char[] {','});
 				for(int i=0; i<newValue.Length; i++){
 					// WeekDayCounter is 1-based, so counter 3 unlocks slots 0 to 2 and the new
 					// bonus goes into slot 2.
@@ -176,9 +176,9 @@ public class DailyBonusScript : MonoBehaviour {
 						newValue[i] = "1";
 					}
 				}
-				Claimanage = newValue[0]+","+newValue[1]+","+newValue[2]+","+newValue[3]+","+newValue[4]+","+newValue[5]+","+newValue[6];
+				ClaimManage = newValue[0]+","+newValue[1]+","+newValue[2]+","+newValue[3]+","+newValue[4]+","+newValue[5]+","+newValue[6];
 
-				PlayerPrefs.SetString ("ClaimManage", Claimanage);
+				PlayerPrefs.SetString ("ClaimManage", ClaimManage);
 				Days [WeekDayCounter - 1].GetComponent<Image> ().color = G;
 				Days [WeekDayCounter - 1].GetComponent<Button> ().interactable = true;
 				DailyBonusMoneyValue [WeekDayCounter - 1] = DailyBonusMoney.ToString();
@@ -231,14 +231,14 @@ public class DailyBonusScript : MonoBehaviour {
 		MainMenuManager.MMInstance.Money = MainMenuManager.MMInstance.Money + ClaimValue;
 		MainMenuManager.MMInstance.MoneyText.text = MainMenuManager.MMInstance.Money.ToString ();
 		PlayerPrefs.SetInt ("Money", MainMenuManager.MMInstance.Money);
-		string[] IDneodded = ClaimButton.Split(new char[] {','});
-		for (int i = 0; i < IDneodded.Length; i++) {
+		string[] claimed = ClaimButton.Split(new char[] {','});
+		for (int i = 0; i < claimed.Length; i++) {
 			if (i == Id) {
-				IDneodded [Id] = "1";
+				claimed [Id] = "1";
 				Days [Id].GetComponent<Button> ().interactable = false;
 			}
 		}
-		ClaimButton = IDneodded [0] + "," + IDneodded [1] + "," + IDneodded [2] + "," + IDneodded [3] + "," + IDneodded [4] + "," + IDneodded [5] + "," + IDneodded [6];
+		ClaimButton = claimed [0] + "," + claimed [1] + "," + claimed [2] + "," + claimed [3] + "," + claimed [4] + "," + claimed [5] + "," + claimed [6];
 		PlayerPrefs.SetString ("DailyBonusClaim", ClaimButton);
 		DayClaimMenu.SetActive (false);
 	}
