@@ -31,8 +31,6 @@ public class MainMenuManager: MonoBehaviour
     public bool NextButton , PreviousButton ;
     public Button Previous , next ;
 
-    string DailyBonusManage , DailyBonusMoneyManage , DailyBonusClaim ;
-
     public NativePopUpsTab NativePopUpsRating ;
     public IOSRateUsPopUp IosPopUpRating ;
 
@@ -96,14 +94,11 @@ public class MainMenuManager: MonoBehaviour
         {
             PlayerPrefs.SetString("PlayDate" , System.DateTime.Now.ToString());
 
-            DailyBonusManage = "" + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
-            PlayerPrefs.SetString("ClaimManage" , DailyBonusManage ) ;
+            PlayerPrefs.SetString("ClaimManage" , "" + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 ) ;
             
-            DailyBonusMoneyManage = "" + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
-            PlayerPrefs.SetString("ClaimMoneyManage" , DailyBonusMoneyManage ) ;
+            PlayerPrefs.SetString("ClaimMoneyManage" , "" + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 ) ;
             
-            DailyBonusClaim = "" + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0;
-            PlayerPrefs.SetString("DailyBonusClaim" , DailyBonusClaim ) ;
+            PlayerPrefs.SetString("DailyBonusClaim" , "" + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 + "," + 0 ) ;
 
             PlayerPrefs.SetInt("Reward" , 1) ;
 
