@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 8 to 16: the game.</summary>
+/// <summary>The game scene.</summary>
 public class GameTests
 {
     static GameManager Game => GameManager.Instance;

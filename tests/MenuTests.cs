@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 1 to 7: the main menu.</summary>
+/// <summary>The main menu.</summary>
 public class MenuTests
 {
     [Fact]
