@@ -56,7 +56,7 @@ public static class Host
     }
 
     /// <summary>Runs one command; returns a line to show when it could not be done.</summary>
-    static string Do(string[] words)
+    internal static string Do(string[] words)
     {
         string Arg(int i) => words.Length > i ? words[i] : "";
         float Number(int i) => float.Parse(Arg(i), CultureInfo.InvariantCulture);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Play;
@@ -217,7 +216,7 @@ public class GameTests
         }
         else
         {
-            Advertisement.nextResult = viewer == "skip" ? ShowResult.Skipped : viewer == "fail" ? ShowResult.Failed : viewer == "none" ? null : ShowResult.Finished;
+            Host.Do(new[] { "ad", viewer });
             Tap("Yes");
         }
         if (viewer != "finish")
